@@ -55,6 +55,7 @@ namespace InstallComponent
             if (key != null)
             {
                 string str = key.GetValue("Path").ToString();
+                key.Close();
                 // No separator is inserted, so the Path value must end with a backslash, e.g.
                 // "C:\App\" gives "C:\App\控件注册.bat".
                 str += "控件注册.bat";
@@ -70,6 +71,7 @@ namespace InstallComponent
             if (key != null)
             {
                 string str = key.GetValue("Path").ToString();
+                key.Close();
                 DeleteFolder(str);
             }
         }
