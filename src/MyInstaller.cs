@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.ComponentModel;
 using System.Configuration.Install;
-using Microsoft;
 using System.IO;
 
 namespace InstallComponent
